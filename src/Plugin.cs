@@ -145,7 +145,7 @@ namespace DomaRapida
                         .Where(i => i != null && i.m_itemData != null)
                         .Select(i => Localization.instance.Localize(i.m_itemData.m_shared.m_name))
                         .Distinct().Take(4).ToList();
-                    texto = string.Join(", ", nombres.ToArray());
+                    texto = string.Join(", ", nombres);
                     // Decided by the full m_consumeItems count, not by the number of names kept
                     // after filtering.
                     if (ai.m_consumeItems.Count > 4) texto += "…";
